@@ -1,0 +1,7 @@
+using UnityEngine;
+namespace IXNELIA
+{
+    public class EntityData
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZalvoVik.Pangle
+{
+    public abstract class PangleBase
+    {
+        public const string PangleSdkVersion = "3.5.0.0";
+
+        public delegate void InitializeSDK(PangleInitializeCallBack callback);
+        public delegate void PangleInitializeCallBack(bool success, string message);
+    }
+}
