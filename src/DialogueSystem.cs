@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using IXNELIA;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;

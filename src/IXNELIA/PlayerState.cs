@@ -1,0 +1,8 @@
+namespace IXNELIA
+{
+    public enum PlayerState
+    {
+        idle,
+        jump
+    }
+}
