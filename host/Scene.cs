@@ -1,6 +1,6 @@
 // Builds in code what the game's Unity scene and prefabs would hold (they are not part of the
-// scripts): the managers, the UI, the player, the camera, and the prefabs GameScene/GameScene1 to 28
-// and Prefabs/resPf. Fields are wired while the objects are inactive; then they are activated, as a
+// scripts): the managers, the UI, the player, the camera, and the prefabs GameScene/GameScene1 to 28,
+// Prefabs/resPf and the scene fader. Fields are wired while the objects are inactive; then they are activated, as a
 // scene load does. Text is placeholder.
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public static class Scene
 {
-    public const int Stages = 28;
+    const int Stages = 28;
 
     public static void Build()
     {

@@ -116,7 +116,6 @@ namespace UnityEngine
         public float speed = 1;
         readonly Dictionary<string, bool> parameters = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out bool v) && v;
         public void SetTrigger(string name) => parameters[name] = true;
         /// <summary>With no animator controller there is no state, so the name is empty.</summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo("");

@@ -51,7 +51,7 @@ namespace UnityEngine
     /// <summary>Flat: its ground lies at the terrain object's height.</summary>
     public class TerrainData : Object
     {
-        public Vector3 size = new Vector3(100, 0, 100);
+        public Vector3 size;
         public Vector3 GetInterpolatedNormal(float x, float y) => Vector3.up;
     }
 
@@ -98,7 +98,7 @@ namespace UnityEngine
                 foreach (Collider other in Physics.Active().Where(c => !c.isTrigger && c.attachedRigidbody != this))
                     if (Physics.Overlap(own, other))
                     {
-                        transform.position += new Vector3(0, Physics.Bounds(other).max.y - Physics.Bounds(own).min.y, 0);
+                        transform.position += new Vector3(0, Physics.Side(other, 1) - Physics.Side(own, -1), 0);
                         velocity = Vector3.zero;
                     }
         }
@@ -134,39 +134,33 @@ namespace UnityEngine
             foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>()) Engine.Call(m, "OnTriggerEnter", other);
         }
 
-        /// <summary>World centre and half extents; a sphere as its centre and radius.</summary>
-        internal static (Vector3 min, Vector3 max, Vector3 centre, float radius) Bounds(Collider c)
+        /// <summary>World centre and half extents, axis-aligned; a sphere's half extents are its radius.
+        /// Null for a collider that takes no part.</summary>
+        static (Vector3 centre, Vector3 half, bool sphere)? Shape(Collider c)
         {
             Vector3 s = c.transform.lossyScale;
             s = new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z));
             if (c is SphereCollider sphere)
-            {
-                Vector3 centre = c.transform.TransformPoint(sphere.center);
-                float r = sphere.radius * System.MathF.Max(s.x, System.MathF.Max(s.y, s.z));
-                return (centre - Vector3.one * r, centre + Vector3.one * r, centre, r);
-            }
+                return (c.transform.TransformPoint(sphere.center), Vector3.one * sphere.radius * System.MathF.Max(s.x, System.MathF.Max(s.y, s.z)), true);
             if (c is BoxCollider box)
-            {
-                Vector3 centre = c.transform.TransformPoint(box.center), half = Vector3.Scale(box.size, s) / 2;
-                return (centre - half, centre + half, centre, -1);
-            }
-            return (Vector3.zero, Vector3.zero, Vector3.zero, -2);
+                return (c.transform.TransformPoint(box.center), Vector3.Scale(box.size, s) / 2, false);
+            return null;
         }
+
+        /// <summary>The height of its top (side 1) or bottom (side -1).</summary>
+        internal static float Side(Collider c, int side) => Shape(c) is var (centre, half, _) ? centre.y + side * half.y : 0;
 
         internal static bool Overlap(Collider a, Collider b)
         {
-            var A = Bounds(a);
-            var B = Bounds(b);
-            if (A.radius == -2 || B.radius == -2) return false;
-            if (A.radius >= 0 && B.radius >= 0) return Vector3.Distance(A.centre, B.centre) <= A.radius + B.radius;
-            if (A.radius >= 0 || B.radius >= 0)
+            if (!(Shape(a) is var (ca, ha, sa)) || !(Shape(b) is var (cb, hb, sb))) return false;
+            if (sa && sb) return Vector3.Distance(ca, cb) <= ha.x + hb.x;
+            if (sa || sb)
             {
-                var (sphere, box) = A.radius >= 0 ? (A, B) : (B, A);
-                Vector3 c = sphere.centre;
-                var nearest = new Vector3(System.Math.Clamp(c.x, box.min.x, box.max.x), System.Math.Clamp(c.y, box.min.y, box.max.y), System.Math.Clamp(c.z, box.min.z, box.max.z));
-                return Vector3.Distance(nearest, c) <= sphere.radius;
+                var (c, r, box, half) = sa ? (ca, ha.x, cb, hb) : (cb, hb.x, ca, ha);
+                var nearest = new Vector3(System.Math.Clamp(c.x, box.x - half.x, box.x + half.x), System.Math.Clamp(c.y, box.y - half.y, box.y + half.y), System.Math.Clamp(c.z, box.z - half.z, box.z + half.z));
+                return Vector3.Distance(nearest, c) <= r;
             }
-            return A.min.x <= B.max.x && B.min.x <= A.max.x && A.min.y <= B.max.y && B.min.y <= A.max.y && A.min.z <= B.max.z && B.min.z <= A.max.z;
+            return Mathf.Abs(ca.x - cb.x) <= ha.x + hb.x && Mathf.Abs(ca.y - cb.y) <= ha.y + hb.y && Mathf.Abs(ca.z - cb.z) <= ha.z + hb.z;
         }
     }
 }
