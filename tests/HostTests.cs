@@ -54,6 +54,8 @@ public class HostTests : World
         Assert.DoesNotContain("Charge", Commands.View());
         Assert.True(Player.GetComponent<Rigidbody>().velocity.z > 0);
         while (Data.Coin == 0 && Time.time < 10) Engine.Step();
+        Assert.Equal(20, Data.Coin);
+        Assert.Contains("Score: 完美！+20", Commands.View());
         Assert.True(CameraFollow.Instance.shake > 0);
         Assert.DoesNotContain(target, TargetsContorller.Instance.targets);
         Transform list = SceneController.Instance.gameSceneList;
@@ -63,10 +65,9 @@ public class HostTests : World
     }
 
     [Theory]
-    [InlineData(0, 20, "完美！+20")]
     [InlineData(1.5f, 10, "精准！+10")]
     [InlineData(3, 1, "危险！+1")]
-    public void Hit_ScoresByDistanceFromTheCentre(float sideways, int coins, string shown)
+    public void Hit_ScoresLessFurtherFromTheCentre(float sideways, int coins, string shown)
     {
         Run("wait 2");
         TargetsContorller.Instance.targets[0].position += new Vector3(sideways, 0, 0);
