@@ -23,11 +23,10 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Object other && this == other;
         public override int GetHashCode() => base.GetHashCode();
 
-        /// <summary>Takes effect at the end of the frame.</summary>
+        /// <summary>The scripts destroy GameObjects; one goes at the end of the frame.</summary>
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go) Engine.dying.Add(go);
-            else if (obj is Component c && c.go != null) { c.go.components.Remove(c); c.destroyed = true; }
         }
 
         public static void DontDestroyOnLoad(Object obj)
