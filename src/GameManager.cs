@@ -160,6 +160,7 @@ public class GameManager : Singleton<GameManager>
         else
         {
             CanvasGroup canvasGroup = questionPanel.GetComponent<CanvasGroup>();
+            canvasGroup.interactable = false;
             // Alpha clamps at 0, so the exact comparison is eventually met.
             while (canvasGroup.alpha != 0)
             {
@@ -169,7 +170,6 @@ public class GameManager : Singleton<GameManager>
 
 
 
-            canvasGroup.interactable = false;
             questionPanel.gameObject.SetActive(false);
 
 

@@ -66,7 +66,7 @@ public class HostTests : World
 
     [Theory]
     [InlineData(1.5f, 10, "精准！+10")]
-    [InlineData(3, 1, "危险！+1")]
+    [InlineData(4.1f, 1, "危险！+1")]
     public void Hit_ScoresLessFurtherFromTheCentre(float sideways, int coins, string shown)
     {
         Run("wait 2");
@@ -104,7 +104,7 @@ public class HostTests : World
     public void Answer_IsRecordedAndTheNextStageLoads()
     {
         PlayToQuestion();
-        string view = Run("click B", "wait 1.3");
+        string view = Run("click B", "wait 0.5", "click B", "wait 0.8");
         Assert.Equal("1,B^", Data.personalityList);
         Assert.Equal(2, Data.stage);
         Assert.DoesNotContain("Question", view);

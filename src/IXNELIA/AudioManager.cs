@@ -35,7 +35,7 @@ namespace IXNELIA
         // 获取指定的AudioClip
         public AudioClip GetAudio(mAudioType audioType, string str)
         {
-            AudioClip clip = Resources.Load("Audios\\" + audioType + "\\" + str) as AudioClip;
+            AudioClip clip = Resources.Load("Audios/" + audioType + "/" + str) as AudioClip;
             if (clip != null)
             {
                 return clip;
@@ -49,7 +49,7 @@ namespace IXNELIA
 
         public AudioClip GetStepAudio(mAudioType audioType, string str)
         {
-            AudioClip clip = Resources.Load("Audios\\" + audioType + "\\" + str + Random.Range(1, 5)) as AudioClip;
+            AudioClip clip = Resources.Load("Audios/" + audioType + "/" + str + Random.Range(1, 5)) as AudioClip;
             if (clip != null)
             {
                 return clip;

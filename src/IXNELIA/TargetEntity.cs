@@ -27,7 +27,7 @@ namespace IXNELIA
                 int xPos = UnityEngine.Random.Range(-3, 3);
                 Vector3 pos = new Vector3(transform.position.x, transform.position.y+newScale, xPos);
 
-                float dis = (transform.position - other.transform.position).sqrMagnitude;
+                float dis = (transform.position - other.transform.position).magnitude;
 
                 Vector3 disPos=new Vector3(0,other.transform.position.y, other.transform.position.z);
                 Next(disPos, dis);

@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            path = path.Replace('\\', '/');
             if (prefabs.TryGetValue(path, out GameObject prefab) && systemTypeInstance.IsInstanceOfType(prefab)) return prefab;
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
             string name = Path.GetFileName(path);

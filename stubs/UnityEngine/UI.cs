@@ -35,13 +35,20 @@ namespace UnityEngine.UI
         protected bool IsPressed() => pressed && gameObject.activeInHierarchy;
         public virtual void OnPointerDown(PointerEventData eventData) => pressed = true;
         public virtual void OnPointerUp(PointerEventData eventData) => pressed = false;
+        /// <summary>False under a CanvasGroup that is not interactable.</summary>
+        public bool IsInteractable()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable) return false;
+            return true;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public virtual void OnPointerClick(PointerEventData eventData) => onClick.Invoke();
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
     }
 
     public class Text : MonoBehaviour
