@@ -230,7 +230,7 @@ namespace MelroNex
 				if (selfCollision) {
 					for (int j = 0; j < bone.Length; j++) {
 						if (bone [j] != null && bone [j].id < id) {
-							float radius2 = bone [j].attribute.useIndividualRadius ? bone [j].attribute.radius : gRadius;
+							float radius2 = (bone [j].attribute.useIndividualRadius ? bone [j].attribute.radius : gRadius) * radiusScale;
 							if (!(Vector3.Distance (oriPos, bone [j].oriPos) < radius + radius2)) {
 								pBPos = DoSelfSphereCollision (pBPos, lPBPos, radius, bone [j].bonePos, radius2);
 							}
@@ -239,6 +239,7 @@ namespace MelroNex
 				}
 
 				if (useFriction) {
+					int contacts = contactColliderCount;
 					if (pBPos == DoCollision (
 						    pBPos + globalPosition - scaledGlobalPosition, 
 						    bonePos + globalPosition - scaledGlobalPosition, 
@@ -246,6 +247,7 @@ namespace MelroNex
 						    rootPosition, radius * 1.1f, contactCollider) - globalPosition + scaledGlobalPosition) {
 						contactCollider = null;
 					}						
+					contactColliderCount = contacts;
 				}
 
 				tmpBPos = bonePos;
