@@ -135,7 +135,7 @@ public class DialogueSystem : MonoBehaviour
     {
         if (CanNext)
         { 
-            // After the last line, melronex allowed click closes the dialogue.
+            // After the last line, an allowed click closes the dialogue.
             if (index < dialogues.Count )
         {
             //播放对白

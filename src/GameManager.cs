@@ -174,7 +174,7 @@ public class GameManager : Singleton<GameManager>
 
 
             
-            // The stage advances only after the panel is hidden. Melronex scene is named after the
+            // The stage advances only after the panel is hidden. The scene is named after the
             // new stage number.
             playerStats.characterData.stage++;
 
