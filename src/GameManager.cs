@@ -71,7 +71,7 @@ public class GameManager : Singleton<GameManager>
             PersonalitysPanel.gameObject.SetActive(true);
 
             string personalitys = PersonalityTest(test);
-            string[] personalitysAttr = JsonParse.ParseAttributeJson()[personalitys.ToString()];
+            string[] personalitysAttr = JsonParse.ParseAttributeJson()[personalitys];
             PersonalitysPanel.GetChild(1).GetComponent<Text>().text = "人格类型：" + personalitys;
             PersonalitysPanel.GetChild(2).GetComponent<Text>().text = "人格特征" + personalitysAttr[0];
             PersonalitysPanel.GetChild(3).GetComponent<Text>().text = "适合的职业" + personalitysAttr[1];
@@ -147,7 +147,7 @@ public class GameManager : Singleton<GameManager>
             PersonalitysPanel.gameObject.SetActive(true);
 
             string personalitys = PersonalityTest(playerStats.characterData.personalityList);
-            string[] personalitysAttr = JsonParse.ParseAttributeJson()[personalitys.ToString()];
+            string[] personalitysAttr = JsonParse.ParseAttributeJson()[personalitys];
             PersonalitysPanel.GetChild(1).GetComponent<Text>().text = "人格类型：" + personalitys;
             PersonalitysPanel.GetChild(2).GetComponent<Text>().text = "人格特征" + personalitysAttr[0];
             PersonalitysPanel.GetChild(3).GetComponent<Text>().text = "适合的职业" + personalitysAttr[1];
