@@ -193,6 +193,6 @@ public class HostTests : World
         PlayerContorller.Instance.Up();
         Engine.Step();
         Vector3 v = Player.GetComponent<Rigidbody>().velocity;
-        Assert.Equal(0.1f, v.z / (v.y + 9.81f * 0.02f), 2);
+        Assert.Equal(0.1f, v.z / (v.y + 9.81f * Time.deltaTime), 2);
     }
 }
