@@ -68,7 +68,7 @@ namespace UnityEngine
             objects.Where(o => o.activeInHierarchy && !dying.Contains(o)).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 
         static IEnumerable<MonoBehaviour> Live(List<MonoBehaviour> list, bool started) =>
-            list.Where(b => b.started == started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy);
+            list.Where(b => b.started == started && !b.destroyed && b.gameObject.activeInHierarchy);
 
         internal static void Activate(GameObject go)
         {
@@ -81,7 +81,7 @@ namespace UnityEngine
         {
             if (c is not MonoBehaviour b) return;
             if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }
-            if (b.enabled && b.gameObject.activeInHierarchy) Call(b, "OnEnable");
+            if (b.gameObject.activeInHierarchy) Call(b, "OnEnable");
         }
 
         static void Flush()

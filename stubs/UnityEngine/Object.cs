@@ -163,13 +163,12 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public new string name { get => go.name; set => go.name = value; }
         public Transform transform => go.transform;
-        public string tag { get => go.tag; set => go.tag = value; }
+        public string tag => go.tag;
         public T GetComponent<T>() => go.GetComponent<T>();
     }
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
         internal bool awoken, started;
     }
 

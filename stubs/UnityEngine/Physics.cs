@@ -1,5 +1,5 @@
-// Stand-in for Unity's physics, plain: colliders, a flat terrain, and rigidbodies that fall under
-// gravity, take AddForce, stop on top of a solid collider they move down into, and send
+// Stand-in for Unity's physics, plain: colliders, a flat terrain, and rigidbodies of mass 1 that
+// fall under gravity, take AddForce, stop on top of a solid collider they move down into, and send
 // OnTriggerEnter when they begin to overlap a trigger. Boxes are taken as axis-aligned; capsules
 // and terrains take no part in the bodies' steps.
 using System.Collections.Generic;
@@ -73,8 +73,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public float mass = 1;
-        public bool useGravity = true;
         public Vector3 velocity;
         Vector3 force;
         bool kinematic;
@@ -90,7 +88,7 @@ namespace UnityEngine
 
         internal void Move()
         {
-            velocity += ((useGravity ? new Vector3(0, -9.81f, 0) : Vector3.zero) + force / mass) * Time.deltaTime;
+            velocity += (new Vector3(0, -9.81f, 0) + force) * Time.deltaTime;
             force = Vector3.zero;
             transform.position += velocity * Time.deltaTime;
             if (velocity.y >= 0) return;
